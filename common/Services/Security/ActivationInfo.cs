@@ -1,0 +1,4 @@
+namespace Odyssey.WPF.Common.Services.Security;
+
+public record ActivationInfo(
+    string AppType, string Fingerprint, string? AcademyId, string? AcademyName, DateTime ActivatedAt, string SourceCode);
