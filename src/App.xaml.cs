@@ -113,11 +113,12 @@ public partial class App : Application
     }
 
     /// <summary>
-    /// async void: base.OnExit runs only after the host has stopped.
+    /// Waits for the host to stop, because the dispatcher shuts down as soon as OnExit returns;
+    /// base.OnExit runs only after the host has stopped and been disposed.
     /// </summary>
-    protected override async void OnExit(ExitEventArgs e)
+    protected override void OnExit(ExitEventArgs e)
     {
-        await _host!.StopAsync();
+        _host!.StopAsync().GetAwaiter().GetResult();
         _host.Dispose();
 
         base.OnExit(e);
