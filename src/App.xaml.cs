@@ -33,9 +33,7 @@ public partial class App : Application
         _host = Host.CreateDefaultBuilder()
             .ConfigureAppConfiguration((_, config) =>
             {
-                var basePath = AppContext.BaseDirectory;
-
-                config.SetBasePath(basePath);
+                config.SetBasePath(AppContext.BaseDirectory);
                 config.AddJsonFile("appsettings.json", optional: false, reloadOnChange: false);
             })
             .ConfigureServices(RegisterServices)
